@@ -187,8 +187,8 @@ namespace TestTSPL
                    
                     // TSPL_Text takes raw bytes, so the encoding chosen here decides which bytes
                     // reach the printer for the Chinese characters.
-                    byte[] qaz = Encoding.GetEncoding("GBK").GetBytes("中国  NO.1");
-                    tspl_dll.TSPL_Text(sdk.printer, 200, 200, 9, 0, 1, 1, qaz);
+                    byte[] textBytes = Encoding.GetEncoding("GBK").GetBytes("中国  NO.1");
+                    tspl_dll.TSPL_Text(sdk.printer, 200, 200, 9, 0, 1, 1, textBytes);
 
                     // The file name is relative and is passed to the SDK as it is.
                     tspl_dll.TSPL_BitMap(sdk.printer, 240, 160, 0, "0.bmp");
